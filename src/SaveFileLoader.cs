@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using ProceduralWorlds.Flora;
 using System.IO;
 
 namespace BrireLor 
@@ -21,6 +20,19 @@ namespace BrireLor
         public string LastPlayedOn = "12:00AM_01/01/2000";
         public string InGameDate = "9:30AM_01/01/1136";
         public string FileNameSuffix = "00001";
+    }
+
+    /// <summary>
+    /// The saved game itself (.ssng): the actors and the in-game clock.
+    /// </summary>
+    [System.Serializable]
+    public class SaveFile
+    {
+        public List<Statistics> Actors = new List<Statistics>();
+        public int Year;
+        public int Day;
+        public int Minute;
+        public int Hour;
     }
 
     /// <summary>

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace BrireLor
+{
+    /// <summary>
+    /// Marks an item as one that can be equipped.
+    /// </summary>
+    public class Equipable : MonoBehaviour
+    {
+    }
+}

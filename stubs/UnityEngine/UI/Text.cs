@@ -1,0 +1,10 @@
+// Stand-in for the Unity engine, which is not on this machine: a UI label.
+namespace UnityEngine.UI
+{
+    public class Text : Component
+    {
+        public string text = "";
+        public Color color;
+        public int fontSize = 14;
+    }
+}
