@@ -105,9 +105,9 @@ namespace BrireLor
                     {
                         if (SavedGames.Length > (saveLoadSubmenuInSavingMode ? 1 : 0))
                         {
-                            // In saving mode the upper bound is SavedGames.Length instead of
-                            // Length - 1, one step more than in loading mode.
-                            if (subMenuSelectedIndex == (saveLoadSubmenuOpen ? (SavedGames.Length - 1) + (saveLoadSubmenuInSavingMode ? 1 : 0) : SettingsSubMenuOptions.transform.childCount - 1))
+                            // The last entry is SavedGames.Length - 1 in both modes: in saving mode the
+                            // new slot is already in the array.
+                            if (subMenuSelectedIndex == (saveLoadSubmenuOpen ? SavedGames.Length - 1 : SettingsSubMenuOptions.transform.childCount - 1))
                             {
                                 subMenuSelectedIndex = 0;
                             }
@@ -139,7 +139,7 @@ namespace BrireLor
                         {
                             if (subMenuSelectedIndex == 0)
                             {
-                                subMenuSelectedIndex = saveLoadSubmenuOpen ? (SavedGames.Length - 1) + (saveLoadSubmenuInSavingMode ? 1 : 0) : SettingsSubMenuOptions.transform.childCount - 1;
+                                subMenuSelectedIndex = saveLoadSubmenuOpen ? SavedGames.Length - 1 : SettingsSubMenuOptions.transform.childCount - 1;
                             }
                             else
                             {
@@ -250,11 +250,13 @@ namespace BrireLor
         private void LoadGame()
         {
             // The path is built from the selected entry before ResumeGame resets
-            // subMenuSelectedIndex to 0. Backslashes are used as separators.
-            var path = Application.persistentDataPath + "\\" + SaveFileLoader.DirectoryName + "\\" + SavedGames[this.subMenuSelectedIndex].PlayerFullName + "_" + SavedGames[this.subMenuSelectedIndex].FileNameSuffix;
+            // subMenuSelectedIndex to 0. Forward slashes work as separators on every platform.
+            var path = Application.persistentDataPath + "/" + SaveFileLoader.DirectoryName + "/" + SavedGames[this.subMenuSelectedIndex].PlayerFullName + "_" + SavedGames[this.subMenuSelectedIndex].FileNameSuffix;
             
             this.SaveFileLoader.ActiveSaveFileLocation = path;
             this.SaveFileLoader.LoadGameFile();
+            // A loaded game leaves the start menu behind, as a new game does.
+            startMenu = false;
 
             // The notification is sent after the menu has closed and time has restarted.
             ResumeGame();
@@ -272,7 +274,7 @@ namespace BrireLor
             }
             else
             {
-                var path = Application.persistentDataPath + "\\" + SaveFileLoader.DirectoryName + "\\" + SavedGames[this.subMenuSelectedIndex].PlayerFullName + "_" + SavedGames[this.subMenuSelectedIndex].FileNameSuffix;
+                var path = Application.persistentDataPath + "/" + SaveFileLoader.DirectoryName + "/" + SavedGames[this.subMenuSelectedIndex].PlayerFullName + "_" + SavedGames[this.subMenuSelectedIndex].FileNameSuffix;
                 this.SaveFileLoader.SaveGameFile(path);
             }
 
@@ -321,14 +323,18 @@ namespace BrireLor
 
         /// <summary>
         /// The first child of SaveLoadListDisplay is a template. It is cloned once for each save
-        /// and then hidden. This runs only when SavedGames is null or empty, so a list that already
-        /// holds saves is not rebuilt on later openings.
+        /// and then hidden. The list is rebuilt on every opening, for the mode it opens in.
         /// </summary>
         private void InitializeSaveLoadSubmenu()
         {
             SavedGames = SaveFileLoader.GetSaveFilesMetaData(saveLoadSubmenuInSavingMode);
 
             var savedGameEntry = SaveLoadListDisplay.transform.GetChild(0).gameObject;
+            // The rows of the last opening go; the template stays.
+            for (int i = 1; i < SaveLoadListDisplay.transform.childCount; i++)
+            {
+                Destroy(SaveLoadListDisplay.transform.GetChild(i).gameObject);
+            }
 
             for (int i = 0; i < SavedGames.Length; i++)
             {
@@ -368,29 +374,22 @@ namespace BrireLor
 
         private void OpenLoadingSubmenu()
         {
-            // The saved-game list is fetched only when nothing has been loaded yet. Otherwise the
-            // list built earlier is reused.
-            if (SavedGames == null || SavedGames.Length == 0)
-            {
-                this.InitializeSaveLoadSubmenu();
-            }
-
-            // Each opening starts at index 0.
+            // Each opening starts at index 0. The mode and index are set first, since the list is
+            // built for that mode with that row highlighted.
             saveLoadSubmenuInSavingMode = false;
             saveLoadSubmenuOpen = true;
             subMenuSelectedIndex = 0;
+
+            this.InitializeSaveLoadSubmenu();
         }
 
         private void OpenSavingSubmenu()
         {
-            if (SavedGames == null || SavedGames.Length == 0)
-            {
-                this.InitializeSaveLoadSubmenu();
-            }
-
             saveLoadSubmenuInSavingMode = true;
             saveLoadSubmenuOpen = true;
             subMenuSelectedIndex = 0;
+
+            this.InitializeSaveLoadSubmenu();
         }
 
         private void OpenSettingsSubmenu()

@@ -71,14 +71,14 @@ namespace BrireLor
         public MetaData[] GetSaveFilesMetaData(bool saving = false)
         {
             // The folder is created first so Directory.GetFiles has a path to list.
-            if(!Directory.Exists(Application.persistentDataPath + "\\" + DirectoryName + "\\"))
+            if(!Directory.Exists(Application.persistentDataPath + "/" + DirectoryName + "/"))
             {
-                Directory.CreateDirectory(Application.persistentDataPath + "\\" + DirectoryName + "\\");
+                Directory.CreateDirectory(Application.persistentDataPath + "/" + DirectoryName + "/");
             }
 
             List<MetaData> OutputList = new List<MetaData>();
 
-            foreach (var Save in Directory.GetFiles(Application.persistentDataPath + "\\" + DirectoryName + "\\"))
+            foreach (var Save in Directory.GetFiles(Application.persistentDataPath + "/" + DirectoryName + "/"))
             {
                 // Only .sngm meta data files are read. Entries follow the order GetFiles returns.
                 if (Save.EndsWith(".sngm"))
@@ -103,9 +103,9 @@ namespace BrireLor
         public void SaveGameFile(string overwrittenFilePath="")
         {
 
-            if (!Directory.Exists(Application.persistentDataPath + "\\" + DirectoryName + "\\"))
+            if (!Directory.Exists(Application.persistentDataPath + "/" + DirectoryName + "/"))
             {
-                Directory.CreateDirectory(Application.persistentDataPath + "\\" + DirectoryName + "\\");
+                Directory.CreateDirectory(Application.persistentDataPath + "/" + DirectoryName + "/");
             }
 
             if (ActiveSaveFileMeta == null)
@@ -159,12 +159,12 @@ namespace BrireLor
             {
                 // In this branch only the .ssng file is written. The .sngm file and
                 // ActiveSaveFileLocation stay as they were.
-                File.WriteAllText(overwrittenFilePath, JsonUtility.ToJson(ActiveSaveFile));
+                File.WriteAllText(overwrittenFilePath + ".ssng", JsonUtility.ToJson(ActiveSaveFile));
             } else
             {
                 // The base name is the player's full name. If no instance matched the player ID,
                 // it keeps the earlier or default PlayerFullName.
-                ActiveSaveFileLocation = Application.persistentDataPath + "\\" + DirectoryName + "\\" + ActiveSaveFileMeta.PlayerFullName;
+                ActiveSaveFileLocation = Application.persistentDataPath + "/" + DirectoryName + "/" + ActiveSaveFileMeta.PlayerFullName;
 
                 string FileNameSuffix = "00001";
                 int NameIterator = 1;
@@ -178,6 +178,7 @@ namespace BrireLor
 
                 }
                 ActiveSaveFileLocation = ActiveSaveFileLocation + "_" + FileNameSuffix;
+                ActiveSaveFileMeta.FileNameSuffix = FileNameSuffix;
 
                 ActiveSaveFileMeta.Title = string.Format("{0} - Save Game {1}", PlayerCharacterFirstName, NameIterator);
 
@@ -353,8 +354,9 @@ namespace BrireLor
             NewInstance.gameObject.name = StatsManager.Stats.FirstName + " " + StatsManager.Stats.LastName;
             InstanceManager.AddInstance(StatsManager.Stats.InstanceID, NewInstance);
 
-            // This ID marks the new instance as the player for later saves.
+            // This ID marks the new instance as the player for later saves, and IsPlayer for loads.
             InstanceManager.CurrentPlayerInstanceID = StatsManager.Stats.InstanceID;
+            StatsManager.Stats.IsPlayer = true;
             RuntimeManager.PlayerInstance = NewInstance;
             NewInstance.gameObject.active = true;
 
