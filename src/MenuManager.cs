@@ -69,6 +69,7 @@ namespace BrireLor
 
             MenuContainer.active = menuOpen;
             SaveLoadContainer.active = saveLoadSubmenuOpen;
+            SettingsSubMenuOptions.active = settingsSubmenuOpen;
 
             if (menuOpen)
             {
@@ -227,9 +228,10 @@ namespace BrireLor
                     {
                         ResumeGame();
                     }
-                    else if (saveLoadSubmenuOpen)
+                    else
                     {
                         saveLoadSubmenuOpen = false;
+                        settingsSubmenuOpen = false;
                     }
                 }
 
@@ -316,6 +318,7 @@ namespace BrireLor
             menuOpen = false;
             saveLoadSubmenuOpen = false;
             saveLoadSubmenuInSavingMode = false;
+            settingsSubmenuOpen = false;
             selectedIndex = 0;
             subMenuSelectedIndex = 0;
             Time.timeScale = 1;

@@ -171,4 +171,17 @@ public class MenuTests
         Assert.Contains("Game Loaded!", Host.Screen());
         Assert.Equal(1, Time.timeScale);
     }
+
+    [Fact]
+    public void SettingsOpensAndBGoesBack()
+    {
+        Press("Up", "Up", "A");
+        Assert.True(menu.SettingsSubMenuOptions.active);
+        Press("B");
+        Assert.False(menu.SettingsSubMenuOptions.active);
+        Press("Up", "Up", "Up", "A", "Start", "Up", "Up", "A", "B", "Up", "Up", "Up", "A");
+        Assert.NotNull(menu.SaveFileLoader.RuntimeManager.PlayerInstance);
+        Assert.False(menu.MenuContainer.active);
+        Assert.Equal(1, Time.timeScale);
+    }
 }
