@@ -37,15 +37,12 @@ namespace UnityEngine
             HasQuit = true;
         }
 
-        // For the host: an empty scene, no input and time running.
+        // For the host: an empty scene with its save folder.
         public static void Reset(string dataPath)
         {
             persistentDataPath = dataPath;
             HasQuit = false;
-            Time.timeScale = 1;
             Transform.Roots.Clear();
-            Input.Buttons.Clear();
-            Input.Axes.Clear();
         }
 
         // For the host: one frame, then the destroys it asked for.
