@@ -216,7 +216,8 @@ namespace BrireLor
                         {
                             SaveGame();
                         }
-                        else
+                        // With no saves there is nothing to load.
+                        else if (SavedGames.Length > 0)
                         {
                             LoadGame();
                         }

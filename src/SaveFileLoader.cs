@@ -208,6 +208,12 @@ namespace BrireLor
                     Transform refChild = InstanceManager.SpeciesDefinitionsContainer.transform.GetChild(ReferenceIterator);
                     if (refChild.gameObject.name == InstanceManager.HumanSpeciesKey)
                     {
+                        // The empty placeholder, the one object here without stats, goes once a
+                        // clone replaces it.
+                        if (NewInstance.GetComponent<StatisticsManager>() == null)
+                        {
+                            Destroy(NewInstance);
+                        }
                         NewInstance = Instantiate(refChild).gameObject;
                     }
 
@@ -308,6 +314,8 @@ namespace BrireLor
                 Transform refChild = InstanceManager.SpeciesDefinitionsContainer.transform.GetChild(ReferenceIterator);
                 if (refChild.gameObject.name == InstanceManager.HumanSpeciesKey)
                 {
+                    // The empty placeholder goes once a clone replaces it.
+                    Destroy(NewInstance);
                     NewInstance = Instantiate(refChild).gameObject;
                 }
             }
@@ -322,8 +330,10 @@ namespace BrireLor
                 {
                     SubActor.gameObject.active = true;
                     PlayerTracker.transform.parent = NewInstance.transform;
-                    // The starting position is applied only when a PlayerAgent child exists.
+                    // The starting position and rotation are applied only when a PlayerAgent child
+                    // exists.
                     NewInstance.transform.position = new Vector3(StartingPositionX, StartingPositionY, StartingPositionZ);
+                    NewInstance.transform.eulerAngles = new Vector3(StartingRotationX, StartingRotationY, StartingRotationZ);
 
                 }
             }
