@@ -119,9 +119,11 @@ public class MenuTests
         Press("Down", "A");
         Assert.Equal("Player Character\n1\nNone\n9:30AM_01/01/1136\n12:00AM_01/01/2000", Details());
         // Confirming the empty list loads nothing and throws nothing.
+        var stderr = System.Console.Error;
         var errors = new StringWriter();
         System.Console.SetError(errors);
         Press("A");
+        System.Console.SetError(stderr);
         Assert.Equal("", errors.ToString());
         Assert.True(menu.SaveLoadContainer.active);
         Press("B", "Up", "A");
