@@ -118,7 +118,7 @@ namespace BrireLor
                 ActiveSaveFile = new SaveFile();
             }
 
-            string PlayerCharacterFirstName = "";
+            string PlayerCharacterFullName = "";
             List<Statistics> ActorStats = new List<Statistics>();
             // Instances and InstanceIDs are read as parallel arrays. Only the current player's
             // stats are collected, so ActorStats holds one entry or none.
@@ -129,7 +129,7 @@ namespace BrireLor
                 {
                     StatisticsManager StatsManager = ActorInstance.GetComponent<StatisticsManager>();
                     ActorStats.Add(StatsManager.Stats);
-                    PlayerCharacterFirstName = StatsManager.Stats.FirstName + " " + StatsManager.Stats.LastName;
+                    PlayerCharacterFullName = StatsManager.Stats.FirstName + " " + StatsManager.Stats.LastName;
                     ActiveSaveFileMeta.PlayerFullName = StatsManager.Stats.FirstName + " " + StatsManager.Stats.LastName;
                     ActiveSaveFileMeta.PlayerLevel = StatsManager.Stats.Level;
                     ActiveSaveFileMeta.PlayerActiveQuestFriendlyName = "None";
@@ -180,7 +180,7 @@ namespace BrireLor
                 ActiveSaveFileLocation = ActiveSaveFileLocation + "_" + FileNameSuffix;
                 ActiveSaveFileMeta.FileNameSuffix = FileNameSuffix;
 
-                ActiveSaveFileMeta.Title = string.Format("{0} - Save Game {1}", PlayerCharacterFirstName, NameIterator);
+                ActiveSaveFileMeta.Title = string.Format("{0} - Save Game {1}", PlayerCharacterFullName, NameIterator);
 
                 File.WriteAllText(ActiveSaveFileLocation + ".ssng", JsonUtility.ToJson(ActiveSaveFile));
                 File.WriteAllText(ActiveSaveFileLocation + ".sngm", JsonUtility.ToJson(ActiveSaveFileMeta));
