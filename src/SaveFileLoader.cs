@@ -286,7 +286,7 @@ namespace BrireLor
 
                 // A fresh instance ID replaces the saved one.
                 StatsManager.Stats.InstanceID = InstanceManager.GenerateInstanceID();
-                NewInstance.gameObject.name = StatsManager.Stats.FirstName + " " + StatsManager.Stats.LastName;
+                NewInstance.name = StatsManager.Stats.FirstName + " " + StatsManager.Stats.LastName;
                 InstanceManager.AddInstance(StatsManager.Stats.InstanceID, NewInstance);
 
                 if (ActorStats.IsPlayer)
@@ -339,8 +339,8 @@ namespace BrireLor
             }
             for (int InventoryItemIterator = 0; InventoryItemIterator < StartingPlayerInventoryItemIDs.Length; InventoryItemIterator++)
             {
-                StatsManager.Inventory.SelectedItemID = (StartingPlayerInventoryItemIDs[InventoryItemIterator]);
-                StatsManager.Inventory.SelectedAmount = (StartingPlayerInventoryItemQuantities[InventoryItemIterator]);
+                StatsManager.Inventory.SelectedItemID = StartingPlayerInventoryItemIDs[InventoryItemIterator];
+                StatsManager.Inventory.SelectedAmount = StartingPlayerInventoryItemQuantities[InventoryItemIterator];
                 StatsManager.Inventory.AddItem();
                 StatsManager.Inventory.SelectedItemID = 0;
                 StatsManager.Inventory.SelectedAmount = 0;
@@ -357,18 +357,18 @@ namespace BrireLor
             }
             // ApparrelManager is given the same array object as
             // StartingPlayerActiveInventoryItemIDs.
-            StatsManager.Inventory.ApparrelManager.CurrentlyActiveIDs = (StartingPlayerActiveInventoryItemIDs);
+            StatsManager.Inventory.ApparrelManager.CurrentlyActiveIDs = StartingPlayerActiveInventoryItemIDs;
             StatsManager.Inventory.ApparrelManager.UpdateApparrel();
 
             StatsManager.Stats.InstanceID = InstanceManager.GenerateInstanceID();
-            NewInstance.gameObject.name = StatsManager.Stats.FirstName + " " + StatsManager.Stats.LastName;
+            NewInstance.name = StatsManager.Stats.FirstName + " " + StatsManager.Stats.LastName;
             InstanceManager.AddInstance(StatsManager.Stats.InstanceID, NewInstance);
 
             // This ID marks the new instance as the player for later saves, and IsPlayer for loads.
             InstanceManager.CurrentPlayerInstanceID = StatsManager.Stats.InstanceID;
             StatsManager.Stats.IsPlayer = true;
             RuntimeManager.PlayerInstance = NewInstance;
-            NewInstance.gameObject.active = true;
+            NewInstance.active = true;
 
             RuntimeManager.PopulateReferences();
 

@@ -150,7 +150,6 @@ namespace UnityEngine
         internal readonly List<Component> Components = new List<Component>();
         public bool active = true;
         public Transform transform { get; }
-        public GameObject gameObject => this;
 
         public GameObject(string name = "New Game Object")
         {
